@@ -1,0 +1,38 @@
+using BinanceExchange.API.Enums;
+using BinanceExchange.API.Models.Response;
+using BinanceExchange.API.Models.WebSocket;
+using Newtonsoft.Json;
+
+namespace SignalsTest
+{
+    public class Utils
+    {
+        public static int GetMinutesForInterval(KlineInterval interval)
+        {
+            string str = interval.GetStringValue();
+            string numStr = str[..^1];
+            char c = str[^1];
+            int mult = new Dictionary<char, int>
+            {
+                {'m', 1 },
+                {'h', 60 },
+                {'d', 60 * 24 }
+            }[c];
+            return int.Parse(numStr) * mult;
+        }
+        public static KlineCandleStickResponse KlineToResponse(BinanceKlineData data)
+        {
+            var stick = new KlineCandleStickResponse
+            {
+                IsCandleClosed = data.CandleData.IsBarFinal,
+                Close = decimal.Parse(data.CandleData.ClosePrice),
+                High = decimal.Parse(data.CandleData.HighPrice),
+                Low = decimal.Parse(data.CandleData.LowPrice),
+                Open = decimal.Parse(data.CandleData.OpenPrice),
+                Volume = decimal.Parse(data.CandleData.Volume),
+                CloseTime = data.ToDateTime()
+            };
+            return stick;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Windows.Forms;
+using BinanceExchange.API.Caching;
+using BinanceExchange.API.Enums;
+using BinanceExchange.API.Models.Response;
+using BinanceExchange.API.Models.WebSocket;
+using BinanceExchange.API.Websocket;
+
+namespace SignalsTest
+{
+    public class Form1 : Form
+    {
+        protected override void Dispose(bool disposing) {
+            base.Dispose(disposing);
+
+            Environment.Exit(0);
+        }
+    }
+}
