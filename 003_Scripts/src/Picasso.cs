@@ -98,7 +98,7 @@ using System.Text.Json;
                         .DrawText(filename, Font, new Color(Rgba32.ParseHex("#000000FF")), new PointF(10, 10))
                 );
                 
-                image.Save(filename + ".png");
+                image.Save(lastPath = filename + ".png");
 
 
 
@@ -136,4 +136,5 @@ using System.Text.Json;
 
             return dict[propName];
         }
+        internal static string lastPath;
     }

@@ -12,7 +12,7 @@ namespace SignalsTest
         public static BinanceClient Client => _binance.Value;
         static Lazy<BinanceClient> _binance = new(() => 
         {
-            var https = "https://api4.binance.com/";
+            var https = Environment.GetEnvironmentVariable("BINANCE_API_URL") ?? "https://api4.binance.com/";
             var api = new BinanceClient(new ClientConfiguration()
             {
                 EnableRateLimiting = true, //rate limiting is turned off by default

@@ -38,7 +38,7 @@ public static class Indicators
         decimal prev = getEMA(responses, curIndex - 1, startIndex, periods);
         return prev + 2.0m / (periods + 1.0m) * (responses[curIndex] - prev);
     }
-    public static decimal getMACD(List<KlineCandleStickResponse> responses, int shortPeriod, int longPeriod, int curIndex)
+    public static decimal getMACD(List<SignalsTest.TAReport> responses, int shortPeriod, int longPeriod, int curIndex)
     {
         decimal prevMACD = responses[curIndex - 1].EMA7 - responses[curIndex - 1].EMA25;
         decimal prevEMACD = responses[curIndex - 1].EMACD;

@@ -17,7 +17,7 @@ namespace SignalsTest
         {
             string token = "YOUR_BOT_TOKEN";
             
-            string url = $"https://api.telegram.org/bot{token}/sendMessage?chat_id={Uri.EscapeDataString(chat ?? "")}&text={Uri.EscapeDataString(text ?? "")}";
+            string url = $"{Environment.GetEnvironmentVariable("TELEGRAM_API_URL") ?? "https://api.telegram.org"}/bot{token}/sendMessage?chat_id={Uri.EscapeDataString(chat ?? "")}&text={Uri.EscapeDataString(text ?? "")}";
             using var client = new HttpClient();
             var cts = new CancellationTokenSource();
             cts.CancelAfter(TimeSpan.FromSeconds(15));
@@ -36,7 +36,7 @@ namespace SignalsTest
         {
             string token = "YOUR_BOT_TOKEN";
 
-            string url = $"https://api.telegram.org/bot{token}/sendPhoto";
+            string url = $"{Environment.GetEnvironmentVariable("TELEGRAM_API_URL") ?? "https://api.telegram.org"}/bot{token}/sendPhoto";
             using var client = new HttpClient();
             var cts = new CancellationTokenSource();
             cts.CancelAfter(TimeSpan.FromSeconds(15));

@@ -41,7 +41,7 @@ public class Picasso
 
             int increment = Math.Max(singlePixel ? 2 : 1, (int)(increment_ / Math.Clamp(Math.Abs(increment_), 1, 15)));
 
-            int curX = (rep.CloseTime.Minute + 15) * 15;
+            int curX = ((rep.CloseTime - reports[0].CloseTime).Minutes + 14) * 15;
             int pxLow = (int)((rep.Low - min) * 100);
             int pxHigh = (int)((rep.High - min) * 100);
             graph.Mutate(t => t.DrawLine((i == 1 ? lightPurple : (i == reports.Count - 1 ? red : white)), 1, new PointF[]

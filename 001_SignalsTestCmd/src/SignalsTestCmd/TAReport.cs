@@ -21,6 +21,7 @@ namespace SignalsTest
         public decimal AVGDiff;
         public decimal STHigh, STLow, ST;
         public decimal RSI;
+        public bool TGOR;
 
         void RecalcOrder(List<KlineCandleStickResponse> response, int index, List<TAReport> history)
         {
@@ -63,6 +64,8 @@ namespace SignalsTest
 
             //RSI
             RSI = centralize(Indicators.getRSI(response, index));
+
+            TGOR = Patterns.GetTGOR(response, index);
 
             //this has to go last
             if(index >= 1)

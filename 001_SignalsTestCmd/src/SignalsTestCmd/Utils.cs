@@ -5,9 +5,9 @@ using Newtonsoft.Json;
 
 namespace SignalsTest
 {
-    public class Utils
+    public static class Utils
     {
-        public static int GetMinutesForInterval(KlineInterval interval)
+        public static int GetMinutesForInterval(this KlineInterval interval)
         {
             string str = interval.GetStringValue();
             string numStr = str[..^1];

@@ -118,7 +118,7 @@ namespace SignalsTest
             if (isStSwitch)
             {
                 Picasso.DrawChart(reports, max, min, maxVol, symbol);
-                await Messenger.instance.SendLastChart("@ChartAlertsChannel", symbol);
+                await Messenger.instance.SendLastChart("@ChartAlertsChannel");
 
                 await Messenger.instance.SendMessage($"`{symbol}` switched the SuperTrend lines. Current price: {reports[reports.Count - 1].Close}", "@ChartAlertsChannel");
             }
@@ -126,7 +126,7 @@ namespace SignalsTest
             if (reports[reports.Count - 1].TGOR)
             {
                 Picasso.DrawChart(reports, max, min, maxVol, symbol);
-                await Messenger.instance.SendLastChart("@ChartAlertsChannel", symbol);
+                await Messenger.instance.SendLastChart("@ChartAlertsChannel");
 
                 await Messenger.instance.SendMessage($"`{symbol}` dipped in a bull run. Current price: {reports[reports.Count - 1].Close}", "@ChartAlertsChannel");
             }
