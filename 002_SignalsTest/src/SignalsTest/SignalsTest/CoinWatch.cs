@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BinanceExchange.API.Websocket;
+using BinanceExchange.API.Websockets;
 using BinanceExchange.API.Enums;
 using BinanceExchange.API.Models.Response;
 using BinanceExchange.API.Models.WebSocket;
@@ -20,18 +20,18 @@ public class CoinWatch {
 
 	internal async void StartWatch() {
 		//Get most recent klines.
-		var response = await Brian.Client.GetKlinesAsync(pair, interval);
+		var response = await Brian.Client.GetKlinesCandlesticks(new BinanceExchange.API.Models.Request.GetKlinesCandlesticksRequest { Symbol = pair, Interval = interval });
 		this.candles = new List<KlineCandleStickResponse>(response);
 
 		//Watch the pair for new klines.
-		BrianTheBot.BinanceWebSocketClient.ConnectToKlineWebSocket(pair, interval, data => {
-			var newKline = Utils.KlineToResponse(data.Kline);
+		Brian.BinanceWebSocketClient.ConnectToKlineWebSocket(pair, interval, data => {
+			var newKline = Utils.KlineToResponse(data);
 			if(candles[candles.Count - 1].OpenTime != newKline.OpenTime) {
 				//This is a new kline.
-				candles.Add(Utils.KlineToResponse(data.Kline));
+				candles.Add(Utils.KlineToResponse(data));
 			} else {
 				//This is an old kline, that has just been updated.
-				candles[candles.Count - 1] = Utils.KlineToResponse(data.Kline);
+				candles[candles.Count - 1] = Utils.KlineToResponse(data);
 			}
 		});
 

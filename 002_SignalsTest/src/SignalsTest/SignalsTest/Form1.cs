@@ -4,7 +4,7 @@ using BinanceExchange.API.Caching;
 using BinanceExchange.API.Enums;
 using BinanceExchange.API.Models.Response;
 using BinanceExchange.API.Models.WebSocket;
-using BinanceExchange.API.Websocket;
+using BinanceExchange.API.Websockets;
 
 namespace SignalsTest
 {

@@ -10,7 +10,7 @@ public static class Indicators {
 
         decimal total = 0;
         for(int i = Math.Max(startIndex, curIndex - interval); i < curIndex + interval -1 && i < responses.Count; i++) {
-            total += responses[i].ClosePrice;
+            total += responses[i].Close;
         }
 
         return total / interval;
@@ -34,13 +34,13 @@ public static class Indicators {
 
         if(prevEma == null) {
             for(int i = curIndex - periods; i < curIndex; i++) {
-                sum += responses[i].ClosePrice;
+                sum += responses[i].Close;
             }
 
             prevEma = sum / periods;
         }
 
-        decimal newVal = (responses[curIndex].ClosePrice * mult) + ((decimal)prevEma * (1M - mult));
+        decimal newVal = (responses[curIndex].Close * mult) + ((decimal)prevEma * (1M - mult));
         return newVal;
     }
 
@@ -79,9 +79,9 @@ public static class Indicators {
                 var current = responses[i];
                 var prev = responses[i - 1];
 
-                var d1 = current.HighPrice - current.LowPrice;         //The difference between the high and low for the current kline
-                var d2 = Math.Abs(prev.ClosePrice - current.HighPrice);  //The absoulte value difference between the close of the previous kline and the high of the current kline
-                var d3 = Math.Abs(prev.ClosePrice - current.LowPrice);   //The absoulte value difference between the close of the previous kline and the low of the current kline
+                var d1 = current.High - current.Low;         //The difference between the high and low for the current kline
+                var d2 = Math.Abs(prev.Close - current.High);  //The absoulte value difference between the close of the previous kline and the high of the current kline
+                var d3 = Math.Abs(prev.Close - current.Low);   //The absoulte value difference between the close of the previous kline and the low of the current kline
 
                 sum += Math.Max(Math.Max(d1, d2), d3);
             }
@@ -94,9 +94,9 @@ public static class Indicators {
         var k = responses[curIndex];
         var ki1 = responses[curIndex - 1];
 
-        var kd1 = k.HighPrice - k.LowPrice;         //The difference between the high and low for the current kline
-        var kd2 = Math.Abs(ki1.ClosePrice - k.HighPrice);  //The absoulte value difference between the close of the previous kline and the high of the current kline
-        var kd3 = Math.Abs(ki1.ClosePrice - k.LowPrice);   //The absoulte value difference between the close of the previous kline and the low of the current kline
+        var kd1 = k.High - k.Low;         //The difference between the high and low for the current kline
+        var kd2 = Math.Abs(ki1.Close - k.High);  //The absoulte value difference between the close of the previous kline and the high of the current kline
+        var kd3 = Math.Abs(ki1.Close - k.Low);   //The absoulte value difference between the close of the previous kline and the low of the current kline
         
         var highDiff = Math.Max(Math.Max(kd1, kd2), kd3);         //Largest difference
 
@@ -132,11 +132,11 @@ public static class Indicators {
     }
 
     public static decimal getAvgDiff(List<KlineCandleStickResponse> responses, int i) {
-        var result =  (Math.Abs(responses[i].ClosePrice - responses[Math.Max(0, i - 1)].ClosePrice)
-            + Math.Abs(responses[Math.Max(0, i - 1)].ClosePrice - responses[Math.Max(0, i - 2)].ClosePrice)
-            + Math.Abs(responses[Math.Max(0, i - 2)].ClosePrice - responses[Math.Max(0, i - 3)].ClosePrice)
-            + Math.Abs(responses[Math.Max(0, i - 3)].ClosePrice - responses[Math.Max(0, i - 4)].ClosePrice)
-            + Math.Abs(responses[Math.Max(0, i - 4)].ClosePrice - responses[Math.Max(0, i - 5)].ClosePrice)) / 5;
+        var result =  (Math.Abs(responses[i].Close - responses[Math.Max(0, i - 1)].Close)
+            + Math.Abs(responses[Math.Max(0, i - 1)].Close - responses[Math.Max(0, i - 2)].Close)
+            + Math.Abs(responses[Math.Max(0, i - 2)].Close - responses[Math.Max(0, i - 3)].Close)
+            + Math.Abs(responses[Math.Max(0, i - 3)].Close - responses[Math.Max(0, i - 4)].Close)
+            + Math.Abs(responses[Math.Max(0, i - 4)].Close - responses[Math.Max(0, i - 5)].Close)) / 5;
 
         return result;
     }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace SignalsTest;
 public partial class Messenger
 {
-	const string baseAddress = "https://api.telegram.org";
+	static string baseAddress => botConfiguration.GetSection("TELEGRAM_API_URL").Value ?? "https://api.telegram.org";
 	public static Messenger instance { get; } = new Messenger();
 
 	public async Task SendMessage(string text, string chat = "@example_signals_channel") {

@@ -8,17 +8,17 @@ namespace SignalsTest;
 public class Utils {
     public static int GetMinutesForInterval(KlineInterval interval) {
         switch(interval) {
-            case KlineInterval.fiveMinutes:
+            case KlineInterval.FiveMinutes:
                 return 5;
-            case KlineInterval.fifteenMinutes:
+            case KlineInterval.FifteenMinutes:
                 return 15;
-            case KlineInterval.thirtyMinutes:
+            case KlineInterval.ThirtyMinutes:
                 return 30;
-            case KlineInterval.oneHour:
+            case KlineInterval.OneHour:
                 return 60;
-            case KlineInterval.fourHours:
+            case KlineInterval.FourHours:
                 return 240;
-            case KlineInterval.oneDay:
+            case KlineInterval.OneDay:
                 return 1440;
             default:
                 return 0;
@@ -27,18 +27,14 @@ public class Utils {
 
     public static KlineCandleStickResponse KlineToResponse(BinanceKlineData data) {
         return new KlineCandleStickResponse {
-            OpenTime = data.StartTime,
-            OpenPrice = data.OpenPrice,
-            HighPrice = data.HighPrice,
-            LowPrice = data.LowPrice,
-            ClosePrice = data.ClosePrice,
-            OpentTimeMS = data.InitialTradeId,
-            CloseTimeMS = data.LastTrade,
-            QuoteAssetVolume = data.QuoteAssetVolume,
-            TBAQuoteAssetVolume = data.TBAQuoteAssetVolume,
-            TBBBaseAssetVolume = data.TBBBaseAssetVolume,
-            TokenVolume = data.Volume,
-            TradeCount = data.NumberOfTrades
+            OpenTime = data.CandleData.StartTime,
+            IsCandleClosed = data.CandleData.IsBarFinal,
+            Open = decimal.Parse(data.CandleData.OpenPrice),
+            High = decimal.Parse(data.CandleData.HighPrice),
+            Low = decimal.Parse(data.CandleData.LowPrice),
+            Close = decimal.Parse(data.CandleData.ClosePrice),
+            Volume = decimal.Parse(data.CandleData.Volume),
+            CloseTime = data.ToDateTime()
         };
     }
 }
