@@ -96,8 +96,8 @@ using System.Linq;
             for (int i = index; i > index - period && i > 0; i--)
             {
                 sample++;
-                up += responses[i].Close - responses[i - 1].Close;
-                down += responses[i - 1].Close - responses[i].Close;
+                up += Math.Max(0, responses[i].Close - responses[i - 1].Close);
+                down += Math.Max(0, responses[i - 1].Close - responses[i].Close);
             }
             if (sample <= 0) return 0;
             up /= sample;
