@@ -1,0 +1,93 @@
+using BinanceExchange.API.Enums;
+using BinanceExchange.API.Models.Response;
+using BinanceExchange.API.Models.WebSocket;
+using SignalsTest;
+using Xunit;
+
+public class SignalsTestCmdTests
+{
+    static readonly StandInServer server = StandInServer.Instance;
+
+    //Green candles from 100 to 110 (high close + 1, low open - 1), then a red one from 110 to 104.
+    static List<KlineCandleStickResponse> RunThenDip() =>
+        Enumerable.Range(0, 12).Select(i =>
+        {
+            decimal open = i == 0 ? 100 : 99 + i, close = i < 11 ? 100 + i : 104;
+            return new KlineCandleStickResponse { Open = open, Close = close, High = Math.Max(open, close) + 1, Low = Math.Min(open, close) - 1 };
+        }).ToList();
+
+    static List<KlineCandleStickResponse> Closes(params decimal[] closes) =>
+        closes.Select(c => new KlineCandleStickResponse { Open = c, Close = c, High = c, Low = c }).ToList();
+
+    [Fact]
+    public void Generate_reports_the_averages_the_SuperTrend_and_TGOR()
+    {
+        var candles = RunThenDip();
+        var reports = new List<TAReport>();
+        for (int i = 0; i < candles.Count; i++)
+            reports.Add(TAReport.Generate("SOLUSDT", 1, candles, i, reports));
+
+        var last = reports[^1];
+        Assert.Equal(candles.Skip(5).Average(t => t.Close), last.SMA7);
+        Assert.Equal(last.EMA7 - last.EMA25, last.MACD);
+        //Up to index 10 the SuperTrend is the lower band (ATR10 = 3 / 10); past it, below the last ST, the lower of
+        //the upper band and the ST ten candles back.
+        Assert.Equal(109.5m - 3 * 0.3m, reports[10].ST);
+        Assert.Equal(Math.Min(last.STHigh, reports[1].ST), last.ST);
+        Assert.True(last.STUp);
+        Assert.False(reports[10].TGOR);
+        Assert.True(last.TGOR);
+    }
+
+    [Fact]
+    public async Task SendMessage_and_SendLastChart_reach_the_bot_api()
+    {
+        Picasso.lastPath = Path.Combine(server.Data, "chart.png");
+        File.WriteAllBytes(Picasso.lastPath, [0x89, 0x50, 0x4E, 0x47, 1, 2, 3]);
+
+        await Messenger.instance.SendMessage("SOLUSDT report");
+        await Messenger.instance.SendLastChart("@charts");
+
+        Assert.NotNull(server.WaitFor("sendMessage @samplechannel SOLUSDT report"));
+        var photo = server.WaitFor("sendPhoto @charts ")?.Split(' ')[2];
+        Assert.Equal(File.ReadAllBytes(Picasso.lastPath), File.ReadAllBytes(photo!));
+    }
+
+    [Fact]
+    public void Indicators_rules()
+    {
+        var closes = Closes(10, 12, 11, 13, 14, 15, 16, 17);
+        Assert.Equal(10m, Indicators.getSMA(closes, 5, 7));
+        Assert.Equal((12m + 11 + 13 + 14 + 15 + 16 + 17) / 7, Indicators.getSMA(closes, 7, 7));
+
+        //EMA of a flat 100 starts at 2 / (7 + 1) of it and closes in by that much a candle.
+        Assert.Equal(100 - 75 * Math.Pow(0.75, 5), (double)Indicators.getEMA(Closes(100, 100, 100, 100, 100, 100, 100), 5, 0, 7), 10);
+
+        //True range: the gap from the last close when it is wider than high - low.
+        var gap = new List<KlineCandleStickResponse> { new() { Close = 100 }, new() { High = 103, Low = 102 } };
+        Assert.Equal(3m, Indicators.getATR(gap, 1, 1, new List<decimal> { 0 }));
+
+        Assert.Equal(-1m, Indicators.getRSI(closes, 0));
+        Assert.Equal(100m, Indicators.getRSI(Closes(1, 2, 3, 4), 3));
+
+        var signals = Enumerable.Repeat(10m, 9).ToArray();
+        Assert.True(Indicators.didMACDLineCrossSignalLine([10, 10, 10, 10, 10, 10, 10, 10.5m, 9.5m], signals, 8));
+        Assert.False(Indicators.didMACDLineCrossSignalLine([10, 10, 10, 10, 10, 10, 10, 10.5m, 10.5m], signals, 8));
+    }
+
+    [Fact]
+    public void Utils_gives_an_interval_in_minutes_and_a_stream_kline_as_a_candle()
+    {
+        Assert.Equal(15, KlineInterval.FifteenMinutes.GetMinutesForInterval());
+        Assert.Equal(240, KlineInterval.FourHours.GetMinutesForInterval());
+        Assert.Equal(1440, KlineInterval.OneDay.GetMinutesForInterval());
+
+        var end = new DateTime(2026, 12, 1, 10, 7, 59, DateTimeKind.Utc);
+        var candle = Utils.KlineToResponse(new BinanceKlineData { CandleData = new BinanceKline
+        {
+            OpenPrice = "142.30", HighPrice = "142.54", LowPrice = "142.29", ClosePrice = "142.45", Volume = "846.12", IsBarFinal = true, EndTime = end
+        } });
+        Assert.Equal((142.30m, 142.54m, 142.29m, 142.45m, 846.12m, true, end),
+            (candle.Open, candle.High, candle.Low, candle.Close, candle.Volume, candle.IsCandleClosed, candle.CloseTime));
+    }
+}
