@@ -13,7 +13,7 @@ namespace SignalsTest
         protected override void Dispose(bool disposing) {
             base.Dispose(disposing);
 
-            Environment.Exit(0);
+            if (disposing) Environment.Exit(0);
         }
     }
 }
