@@ -52,7 +52,7 @@ public sealed class StandInServer
         process.Start();
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
-        WaitFor("Now listening on");
+        if (WaitFor("Now listening on") == null) throw new InvalidOperationException("The stand-in server did not start.");
 
         Environment.SetEnvironmentVariable("BINANCE_API_URL", Url);
         Environment.SetEnvironmentVariable("TELEGRAM_API_URL", Url);
