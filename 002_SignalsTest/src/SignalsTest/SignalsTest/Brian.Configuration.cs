@@ -4,7 +4,7 @@ using Microsoft.Extensions.Configuration;
 namespace SignalsTest;
 public partial class Brian {
     //Read on each use: static initialisers of the two partial files run in no set order.
-    static IConfiguration configuration => new ConfigurationBuilder().AddEnvironmentVariables().Build();
+    internal static IConfiguration configuration => new ConfigurationBuilder().AddEnvironmentVariables().Build();
 
     public static InstanceBinanceWebSocketClient BinanceWebSocketClient => new InstanceBinanceWebSocketClient(Client);
 }

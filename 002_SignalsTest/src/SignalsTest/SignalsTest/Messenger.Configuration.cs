@@ -4,5 +4,5 @@ namespace SignalsTest;
 public partial class Messenger
 {
 	//BOT_KEY is "/bot<token>"; TELEGRAM_API_URL points at another address than the Bot API's.
-	static IConfiguration botConfiguration => new ConfigurationBuilder().AddEnvironmentVariables().Build();
+	static IConfiguration botConfiguration => Brian.configuration;
 }
