@@ -61,9 +61,16 @@ public sealed class StandInServer
     /// <summary>The first line printed that contains the text, waiting for it at most the given seconds; null when none.</summary>
     public string WaitFor(string text, int seconds = 20)
     {
+        string found = null;
+        Eventually(() => { lock (lines) return (found = lines.FirstOrDefault(line => line.Contains(text))) != null; }, seconds);
+        return found;
+    }
+
+    /// <summary>Whether the condition comes true within the given seconds.</summary>
+    public static bool Eventually(Func<bool> condition, int seconds = 20)
+    {
         for (var end = DateTime.UtcNow.AddSeconds(seconds); DateTime.UtcNow < end; Thread.Sleep(100))
-            lock (lines)
-                if (lines.FirstOrDefault(line => line.Contains(text)) is string line) return line;
-        return null;
+            if (condition()) return true;
+        return false;
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using BinanceExchange.API.Enums;
 using BinanceExchange.API.Models.Response;
@@ -13,13 +12,6 @@ using Xunit;
 public class SignalsTestTests
 {
     static readonly StandInServer server = StandInServer.Instance;
-
-    static bool Eventually(Func<bool> condition)
-    {
-        for (var end = DateTime.UtcNow.AddSeconds(20); DateTime.UtcNow < end; Thread.Sleep(100))
-            if (condition()) return true;
-        return false;
-    }
 
     static List<KlineCandleStickResponse> Candles(int count) =>
         Enumerable.Range(0, count).Select(i => new KlineCandleStickResponse { Open = 100, Close = 100, High = 101, Low = 99 }).ToList();
@@ -36,20 +28,20 @@ public class SignalsTestTests
 
         watch.StartWatch();
 
-        Assert.True(Eventually(() => watch.candles?.Count == rows.Count - 1));
-        Assert.True(Eventually(() => { lock (prices) return prices.Contains(watch.candles[watch.candles.Count - 1].Close); }));
+        Assert.True(StandInServer.Eventually(() => watch.candles?.Count == rows.Count - 1));
+        Assert.True(StandInServer.Eventually(() => { lock (prices) return prices.Contains(watch.candles[watch.candles.Count - 1].Close); }));
 
         //The current candle changes: it is replaced, not added.
         var last = rows[rows.Count - 1].Split(',');
         rows[rows.Count - 1] = string.Join(",", last[0], last[1], "99999.99", last[3], "99999.99", last[5]);
         File.WriteAllLines(file, rows);
-        Assert.True(Eventually(() => watch.candles[watch.candles.Count - 1].Close == 99999.99m));
+        Assert.True(StandInServer.Eventually(() => watch.candles[watch.candles.Count - 1].Close == 99999.99m));
         Assert.Equal(rows.Count - 1, watch.candles.Count);
 
         //A new candle is appended.
         var next = DateTime.Parse(last[0]).ToUniversalTime().AddMinutes(15);
         File.AppendAllText(file, $"{next:yyyy-MM-ddTHH:mm:ssZ},99999.99,100010.00,99990.00,100005.50,12.5\n");
-        Assert.True(Eventually(() => watch.candles.Count == rows.Count));
+        Assert.True(StandInServer.Eventually(() => watch.candles.Count == rows.Count));
         Assert.Equal(next, watch.candles[watch.candles.Count - 1].OpenTime);
         Assert.Equal(100005.50m, watch.candles[watch.candles.Count - 1].Close);
     }
