@@ -24,10 +24,10 @@ public static class Indicators
         if (offset <= 0)
         {
             decimal prevEma_ = prevEma ?? 0;
-            decimal next = prevEma_ + 2.0m / (periods + 1.0m) * (responses[curIndex + 1].Close - prevEma_);
+            decimal next = prevEma_ + 2.0m / (periods + 1.0m) * (responses[curIndex].Close - prevEma_);
             return next;
         }
-        decimal prev = getEMA(responses, curIndex - 1, startIndex, periods);
+        decimal prev = getEMA(responses, curIndex - 1, startIndex, periods, prevEma);
         return prev + 2.0m / (periods + 1.0m) * (responses[curIndex].Close - prev);
     }
     public static decimal getEMA(List<decimal> responses, int curIndex, int startIndex, int periods)
@@ -64,7 +64,7 @@ public static class Indicators
         if (prevATRs.Count >= period)
         {
             atr = prevATRs.GetRange(prevATRs.Count - period, period).Average();
-            prevATRs.RemoveAt(prevATRs.Count - 2);
+            prevATRs.RemoveAt(0);
         }
         return atr;
     }
@@ -116,7 +116,7 @@ public static class Indicators
         decimal sigMacdAvg = (sigAvg + macdAvg) / 2;
 
         //no significant difference between recent levels
-        if(Math.Abs(sigAvg - macdAvg) < sigMacdAvg * threshold)
+        if(Math.Abs(sigAvg - macdAvg) < Math.Abs(sigMacdAvg * threshold))
         {
             //check if we've crossed
             bool firstTime = curMacd < curSig && MACDs[index - 1] > Signals[index - 1];

@@ -15,7 +15,7 @@ public class Picasso
 {
     public static void DrawChart(List<TAReport> reports, decimal max, decimal min)
     {
-        Image<Rgba32> graph = new(((reports[^1].CloseTime - reports[0].CloseTime).Minutes + 15) * 15, (int)((max - min) * 100));
+        Image<Rgba32> graph = new(((int)(reports[^1].CloseTime - reports[0].CloseTime).TotalMinutes + 15) * 15, Math.Max(1, (int)((max - min) * 100)));
         var backgroundColor = new Rgba32(3, 6, 23);
         var black = new Rgba32(0, 0, 0);
         var red = new Rgba32(255, 0, 0);
@@ -41,9 +41,10 @@ public class Picasso
 
             int increment = Math.Max(singlePixel ? 2 : 1, (int)(increment_ / Math.Clamp(Math.Abs(increment_), 1, 15)));
 
-            int curX = ((rep.CloseTime - reports[0].CloseTime).Minutes + 14) * 15;
-            int pxLow = (int)((rep.Low - min) * 100);
-            int pxHigh = (int)((rep.High - min) * 100);
+            int curX = ((int)(rep.CloseTime - reports[0].CloseTime).TotalMinutes + 14) * 15;
+            //rows from the top, as for the close line: from the high's row (pxLow) down to the low's (pxHigh)
+            int pxLow = graph.Height - (int)((rep.High - min) * 100);
+            int pxHigh = graph.Height - (int)((rep.Low - min) * 100);
             graph.Mutate(t => t.DrawLine((i == 1 ? lightPurple : (i == reports.Count - 1 ? red : white)), 1, new PointF[]
             {
                 new PointF((curX - 15) - (lastVolumeX == -1 ? 0 : (i == reports.Count - 1 ? 1 : 0)), (float)((graph.Height - (reports[i - 1].Close - min) * 100))),
@@ -69,7 +70,7 @@ public class Picasso
                 graph.Mutate(t => t.DrawLine(black, 1, new PointF[]
                 {
                     new PointF(curX - 14, 0),
-                    new PointF(curX - 14, (float)(graph.Height * ((rep.Close - rep.Open) / (rep.High - rep.Low))))
+                    new PointF(curX - 14, (float)(rep.High == rep.Low ? 0 : graph.Height * ((rep.Close - rep.Open) / (rep.High - rep.Low))))
                 }));
                 lastVolumeX = curX;
             }
@@ -77,9 +78,9 @@ public class Picasso
             Rgba32 color = curX > graph.Width / 2 ? lightPurple : white;
             for(int line = pxLow; (increment > 0 ? line < pxHigh : line > pxHigh); line += increment)
             {
-                //the point where the top of the line intercepts the next pixel
-                float topCap = MathF.Abs(pxHigh % 1);
                 //the point where the bottom of the line intercepts the next pixel
+                float topCap = MathF.Abs(pxHigh % 1);
+                //the point where the top of the line intercepts the next pixel
                 float botCap = MathF.Abs(pxLow % 1);
 
                 //the amount of light the pixel the line is at will have on it
@@ -141,7 +142,7 @@ public class Picasso
         {
 
             System.Console.Clear();
-            while (Console.KeyAvailable)
+            while (!Console.IsInputRedirected && Console.KeyAvailable)
                 Console.ReadKey(true);
 
             for (int y = 0; y < graph.Height; y += 4)
@@ -158,6 +159,7 @@ public class Picasso
                 
             }
             Thread.Sleep(100);
+            break;
         }
     }
     internal static string lastPath;

@@ -55,7 +55,7 @@ namespace SignalsTest
             AVGDiff = centralize(Indicators.getAvgDiff(response, index));
 
             ////average true range 
-            ATR10 = centralize(Indicators.getATR(response, 10, index, history.Select(t => t.ATR14).ToList()));
+            ATR10 = centralize(Indicators.getATR(response, 10, index, history.Select(t => t.ATR10).ToList()));
             ATR14 = centralize(Indicators.getATR(response, 14, index, history.Select(t => t.ATR14).ToList()));
 
             ////Supertrend
@@ -74,9 +74,9 @@ namespace SignalsTest
                 if(index > 10)
                 {
                     if (candle.Close > history[index - 1].ST)
-                        ST = Math.Max(STLow, history[index - 10].ST);
+                        ST = Math.Max(STLow, history[index - 1].ST);
                     else
-                        ST = Math.Min(STHigh, history[index - 10].ST);
+                        ST = Math.Min(STHigh, history[index - 1].ST);
                 }
                 else ST = STLow;
             }

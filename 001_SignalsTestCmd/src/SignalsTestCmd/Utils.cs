@@ -1,3 +1,4 @@
+using System.Globalization;
 using BinanceExchange.API.Enums;
 using BinanceExchange.API.Models.Response;
 using BinanceExchange.API.Models.WebSocket;
@@ -24,12 +25,13 @@ namespace SignalsTest
         {
             var stick = new KlineCandleStickResponse
             {
+                OpenTime = data.CandleData.StartTime,
                 IsCandleClosed = data.CandleData.IsBarFinal,
-                Close = decimal.Parse(data.CandleData.ClosePrice),
-                High = decimal.Parse(data.CandleData.HighPrice),
-                Low = decimal.Parse(data.CandleData.LowPrice),
-                Open = decimal.Parse(data.CandleData.OpenPrice),
-                Volume = decimal.Parse(data.CandleData.Volume),
+                Close = decimal.Parse(data.CandleData.ClosePrice, CultureInfo.InvariantCulture),
+                High = decimal.Parse(data.CandleData.HighPrice, CultureInfo.InvariantCulture),
+                Low = decimal.Parse(data.CandleData.LowPrice, CultureInfo.InvariantCulture),
+                Open = decimal.Parse(data.CandleData.OpenPrice, CultureInfo.InvariantCulture),
+                Volume = decimal.Parse(data.CandleData.Volume, CultureInfo.InvariantCulture),
                 CloseTime = data.ToDateTime()
             };
             return stick;
