@@ -9,7 +9,7 @@ public static class Indicators {
             throw new Exception("Too few values to calculate SMA!");
 
         decimal total = 0;
-        for(int i = Math.Max(startIndex, curIndex - interval); i < curIndex + interval -1 && i < responses.Count; i++) {
+        for(int i = Math.Max(startIndex, curIndex - interval + 1); i <= curIndex && i < responses.Count; i++) {
             total += responses[i].Close;
         }
 
@@ -21,7 +21,7 @@ public static class Indicators {
             throw new Exception("Too few values to calculate SMA!");
 
         decimal total = 0;
-        for(int i = Math.Max(startIndex, curIndex - interval); i < curIndex + interval -1 && i < responses.Count; i++) {
+        for(int i = Math.Max(startIndex, curIndex - interval + 1); i <= curIndex && i < responses.Count; i++) {
             total += responses[i];
         }
 
@@ -33,11 +33,11 @@ public static class Indicators {
         decimal mult = 2M / (periods + 1M);
 
         if(prevEma == null) {
-            for(int i = curIndex - periods; i < curIndex; i++) {
+            for(int i = Math.Max(0, curIndex - periods); i < curIndex; i++) {
                 sum += responses[i].Close;
             }
 
-            prevEma = sum / periods;
+            prevEma = curIndex > 0 ? sum / Math.Min(periods, curIndex) : responses[curIndex].Close;
         }
 
         decimal newVal = (responses[curIndex].Close * mult) + ((decimal)prevEma * (1M - mult));
@@ -48,7 +48,7 @@ public static class Indicators {
         decimal sum = 0;
         decimal mult = 2M / (periods + 1M);
 
-        for(int i = startIndex; i < curIndex; i++) {
+        for(int i = Math.Max(startIndex, curIndex - periods); i < curIndex; i++) {
             sum += responses[i];
         }
 
@@ -75,7 +75,7 @@ public static class Indicators {
         if(prevATRs[period - 1] == 0) {
             decimal sum = 0;
 
-            for(int i = 1; i <= period; i++) {
+            for(int i = curIndex - period; i < curIndex; i++) {
                 var current = responses[i];
                 var prev = responses[i - 1];
 

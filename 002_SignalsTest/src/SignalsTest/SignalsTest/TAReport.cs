@@ -37,11 +37,11 @@ public class TAReport {
 		var macd = new decimal[macdPeriod];
 		
 		macd[0] = getMACD(response, 12, 26, index);
-		for(int i = 1; i < macd.Length; i++) {
+		for(int i = 1; i < macd.Length && index - i >= 0; i++) {
 			macd[i] = getMACD(response, 12, 26, index - i);
 		}
 
-		var signal = getEMA(macd.ToList(), 0, 9, 9);
+		var signal = getEMA(macd.Reverse().ToList(), macd.Length - 1, 0, 9);
 
 		var currentAtr = getATR(response, 100, index, atr);
 

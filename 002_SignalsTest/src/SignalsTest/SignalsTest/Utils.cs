@@ -1,3 +1,4 @@
+using System.Globalization;
 using BinanceExchange.API.Client;
 using BinanceExchange.API;
 using BinanceExchange.API.Enums;
@@ -29,11 +30,11 @@ public class Utils {
         return new KlineCandleStickResponse {
             OpenTime = data.CandleData.StartTime,
             IsCandleClosed = data.CandleData.IsBarFinal,
-            Open = decimal.Parse(data.CandleData.OpenPrice),
-            High = decimal.Parse(data.CandleData.HighPrice),
-            Low = decimal.Parse(data.CandleData.LowPrice),
-            Close = decimal.Parse(data.CandleData.ClosePrice),
-            Volume = decimal.Parse(data.CandleData.Volume),
+            Open = decimal.Parse(data.CandleData.OpenPrice, CultureInfo.InvariantCulture),
+            High = decimal.Parse(data.CandleData.HighPrice, CultureInfo.InvariantCulture),
+            Low = decimal.Parse(data.CandleData.LowPrice, CultureInfo.InvariantCulture),
+            Close = decimal.Parse(data.CandleData.ClosePrice, CultureInfo.InvariantCulture),
+            Volume = decimal.Parse(data.CandleData.Volume, CultureInfo.InvariantCulture),
             CloseTime = data.ToDateTime()
         };
     }
