@@ -9,7 +9,7 @@ using System.Linq;
         public static decimal getSMA(List<KlineCandleStickResponse> responses, int curIndex, int interval, int startIndex = 0)
         {
             decimal SMA = 0;
-            for (int i = curIndex > 1500 ? 1500 : 0; i < interval; i++)
+            for (int i = 0; i < interval; i++)
             {
                 SMA += (curIndex - i >= 0 ? responses[curIndex - i].Close : 0);
             }
@@ -18,7 +18,7 @@ using System.Linq;
         public static decimal getSMA(List<decimal> responses, int curIndex, int interval, int startIndex = 0)
         {
             decimal SMA = 0;
-            for (int i = curIndex > 1500 ? 1500 : 0; i < interval; i++)
+            for (int i = 0; i < interval; i++)
             {
                 SMA += (curIndex - i >= 0 ? responses[curIndex - i] : 0);
             }

@@ -30,10 +30,12 @@ public class ScriptsTests
     {
         WriteData("DIPUSDT", Rise(99).Append(150m).ToArray());
         WriteData("RISEUSDT", Rise(100));
+        WriteData("NEWUSDT", Rise(2));
 
         //Started as Program starts them: with no synchronisation context.
         await Task.Run(() => new CoinWatch("DIPUSDT", 0));
         var rise = await Task.Run(() => new CoinWatch("RISEUSDT", 0));
+        var young = await Task.Run(() => new CoinWatch("NEWUSDT", 0));
 
         Assert.NotNull(server.WaitFor("sendMessage @ChartAlertsChannel `DIPUSDT` switched the SuperTrend lines. Current price: 150"));
         var photo = Image.Identify(server.WaitFor("sendPhoto @ChartAlertsChannel ")!.Split(' ')[2]);
@@ -42,6 +44,9 @@ public class ScriptsTests
         Assert.Null(server.WaitFor("`RISEUSDT`", 2));
         Assert.True(rise.kickstarted);
         Assert.Equal(100, rise.reports.Count);
+        //Two candles: reported on, too few to switch.
+        Assert.True(StandInServer.Eventually(() => young.reports.Count == 2));
+        Assert.Null(server.WaitFor("`NEWUSDT`", 1));
     }
 
     [Fact]
@@ -74,6 +79,7 @@ public class ScriptsTests
     {
         var candles = Candles(10, 12, 11, 13);
         Assert.Equal((11m + 12 + 10) / 5, Indicators.getSMA(candles, 2, 5));
+        Assert.Equal(1698m, Indicators.getSMA(Candles(Rise(1602)), 1601, 7));
         Assert.Equal(0m, Indicators.getEMA(candles, 0, 0, 7));
         Assert.Equal(12 * 0.25m, Indicators.getEMA(candles, 1, 1, 7));
 

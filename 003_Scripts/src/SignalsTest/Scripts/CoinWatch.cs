@@ -105,7 +105,7 @@ namespace SignalsTest
             Console.WriteLine($"Drawing chart for {reports.Count} candles, Coin: {symbol}, ceil:{max}, floor:{min}");
 
             bool isStSwitch = false;
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < 2 && reports.Count - i - 2 >= 0; i++)
             {
                 var _isStSwitch = (reports[reports.Count - 1 - i].STUp != reports[reports.Count - i - 2].STUp);
                 if (_isStSwitch)
@@ -123,7 +123,7 @@ namespace SignalsTest
                 await Messenger.instance.SendMessage($"`{symbol}` switched the SuperTrend lines. Current price: {reports[reports.Count - 1].Close}", "@ChartAlertsChannel");
             }
 
-            if (reports[reports.Count - 1].TGOR)
+            if (reports.Count > 0 && reports[reports.Count - 1].TGOR)
             {
                 Picasso.DrawChart(reports, max, min, maxVol, symbol);
                 await Messenger.instance.SendLastChart("@ChartAlertsChannel");
@@ -141,7 +141,7 @@ namespace SignalsTest
 
             while (true)
             {
-                await Task.Delay(60000 + index * 1000);
+                await Task.Delay(60000 - (int)(DateTime.Now.TimeOfDay.TotalMilliseconds % 60000) + index * 1000);
                 Console.WriteLine($"Loop call, ({index}) , {DateTime.Now.Minute} = {DateTime.Now.Minute % interval.GetMinutesForInterval()} ");
                 if (DateTime.Now.Minute % intervalMinutes == 0)
                 {
