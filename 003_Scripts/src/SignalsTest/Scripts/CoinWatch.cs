@@ -141,7 +141,8 @@ namespace SignalsTest
 
             while (true)
             {
-                await Task.Delay(60000 - (int)(DateTime.Now.TimeOfDay.TotalMilliseconds % 60000) + index * 1000);
+                //half a second into the coin's second of the next minute, so that a timer a little early is still past the minute
+                await Task.Delay(60500 - (int)(DateTime.Now.TimeOfDay.TotalMilliseconds % 60000) + index * 1000);
                 Console.WriteLine($"Loop call, ({index}) , {DateTime.Now.Minute} = {DateTime.Now.Minute % interval.GetMinutesForInterval()} ");
                 if (DateTime.Now.Minute % intervalMinutes == 0)
                 {
