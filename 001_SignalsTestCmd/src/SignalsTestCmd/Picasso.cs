@@ -158,7 +158,6 @@ public class Picasso
                 }
                 
             }
-            Thread.Sleep(100);
             break;
         }
     }
