@@ -22,8 +22,8 @@ public static class CustomExtensions {
         sb.Append(macdStr);
         sb.Append(',');
 
-        var addStr = $"\"ATR\" : {report.ATR}";
-        sb.Append(addStr);
+        var atrStr = $"\"ATR\" : {report.ATR}";
+        sb.Append(atrStr);
         sb.Append(',');
 
         var emacdStr = $"\"EMACD\" : {report.EMACD}";

@@ -16,21 +16,20 @@ public class TAReport {
 	public decimal ATR;
 	public decimal AVGDiff;
 	
-	public static TAReport Generate(List<KlineCandleStickResponse> response, int index, int[] m_SMA, int[] m_EMA) {
+	public static TAReport Generate(List<KlineCandleStickResponse> response, int index, int[] smaPeriods, int[] emaPeriods) {
 		const int macdPeriod = 100;
 
 		var sma = new Dictionary<int, decimal>();
 		var ema = new Dictionary<int, decimal>();
-		var emaM_MACD = new decimal[macdPeriod];
 		var atr = new decimal[100];
 
-		for(int i = 0; i < m_SMA.Length; i++) {
-			var period = m_SMA[i];
+		for(int i = 0; i < smaPeriods.Length; i++) {
+			var period = smaPeriods[i];
 			sma.Add(period, getSMA(response, index, period));
 		}
 
-		for(int i = 0; i < m_EMA.Length; i++) {
-			var period = m_EMA[i];
+		for(int i = 0; i < emaPeriods.Length; i++) {
+			var period = emaPeriods[i];
 			ema.Add(period, getEMA(response, index, index - period, period));
 		}
 
