@@ -31,7 +31,7 @@ using System.Linq;
             if (startIndex - curIndex > 1500) return 0;
             if (curIndex >= responses.Count) return 0;
 
-            var weighting = ((decimal)2 / (periods + 1));
+            var weighting = 2m / (periods + 1);
 
             var curEma = responses[curIndex].Close * weighting;
             var prevEmacalc = getEMA(responses, curIndex - 1, startIndex, periods) * (1 - weighting);
@@ -45,7 +45,7 @@ using System.Linq;
             if (startIndex - curIndex > 1500) return 0;
             if (curIndex >= responses.Count) return 0;
 
-            var weighting = ((decimal)2 / (periods + 1));
+            var weighting = 2m / (periods + 1);
 
             var curEma = responses[curIndex] * weighting;
             var prevEmacalc = getEMA(responses, curIndex - 1, startIndex, periods) * (1 - weighting);
@@ -123,7 +123,7 @@ using System.Linq;
                     cc++;
             }
 
-            return cc > (period / (float)2) && MACDs[index] > Signals[index];
+            return cc > period / 2f && MACDs[index] > Signals[index];
         }
 
         public static decimal getAvgDiff(List<KlineCandleStickResponse> responses, int i)
@@ -135,7 +135,7 @@ using System.Linq;
                 {
                     SMA5 += responses[i - q].Close;
                 }
-                SMA5 /= new decimal(5);
+                SMA5 /= 5;
                 SMA5 = (responses[i].Close - SMA5);
             }
             return SMA5;

@@ -43,7 +43,7 @@ using System.Text.Json;
 
                     //HIGH LOW
                     PointF[] rangePoints = new PointF[2];
-                    float highPoint = (float)(reports[i].candle.High - min) * heightMultiplier * 1;
+                    float highPoint = (float)(reports[i].candle.High - min) * heightMultiplier;
                     float lowPoint = (float)(reports[i].candle.Low - min) * heightMultiplier;
 
                     rangePoints[0] = new PointF(i * stepWidth, highPoint + topNumberPaddingTop);
