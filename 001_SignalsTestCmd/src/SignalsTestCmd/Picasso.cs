@@ -123,7 +123,7 @@ public class Picasso
                 }));
             }
         }
-        int count = (int)graph.Width / 15;
+        int count = graph.Width / 15;
         while (count > 1)
         {
             graph.Mutate(t => t.DrawLine(white, 1, new PointF[]
