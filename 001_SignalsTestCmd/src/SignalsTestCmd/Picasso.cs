@@ -138,27 +138,22 @@ public class Picasso
         if(File.Exists(lastPath)) File.Delete(lastPath);
         graph.SaveAsPng(lastPath);
 
-        while (true)
+        System.Console.Clear();
+        while (!Console.IsInputRedirected && Console.KeyAvailable)
+            Console.ReadKey(true);
+
+        for (int y = 0; y < graph.Height; y += 4)
         {
-
-            System.Console.Clear();
-            while (!Console.IsInputRedirected && Console.KeyAvailable)
-                Console.ReadKey(true);
-
-            for (int y = 0; y < graph.Height; y += 4)
+            try
             {
-                try
-                {
-                    string lin = String.Concat(graph.GetPixelRowSpan(y).ToArray().Select(t => t.R < 60 && t.G < 60 && t.B < 60 ? ' ' : t.R > 100 ? 'R' : t.G > 100 ? 'G' : 'O').ToArray());
-                    Console.WriteLine(lin);
-                }
-                catch(Exception ex)
-                {
-                    Console.WriteLine('=');
-                }
-                
+                string lin = String.Concat(graph.GetPixelRowSpan(y).ToArray().Select(t => t.R < 60 && t.G < 60 && t.B < 60 ? ' ' : t.R > 100 ? 'R' : t.G > 100 ? 'G' : 'O').ToArray());
+                Console.WriteLine(lin);
             }
-            break;
+            catch(Exception ex)
+            {
+                Console.WriteLine('=');
+            }
+            
         }
     }
     internal static string lastPath;
